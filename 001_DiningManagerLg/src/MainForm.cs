@@ -28,6 +28,8 @@ namespace DiningManagerLg
         public MainForm()
         {
             InitializeComponent();
+            this.textBoxId.Text = DiningManager.ID;
+            this.textBoxPassword.Text = DiningManager.PASSWORD;
             string productName = this.axLGUBaseOpenApi1.ProductName;
             DMHttpClient.Log(productName);
             string productVersion = this.axLGUBaseOpenApi1.ProductVersion;
@@ -217,6 +219,40 @@ namespace DiningManagerLg
                 DMHttpClient.Log("Unhandled SendChannelOutEvent: " + e.bstrChannelOut);
             }
             _dicCallKeys.Remove(ringKey);
+        }
+
+        private void ButtonLogin_Click(object sender, EventArgs e)
+        {
+            DiningManager.ID = this.textBoxId.Text;
+            DiningManager.PASSWORD = this.textBoxPassword.Text;
+            this.LGULogin(DiningManager.mode, DiningManager.ID, DiningManager.PASSWORD);
+        }
+
+        private void ButtonLogout_Click(object sender, EventArgs e)
+        {
+            this.Logout();
+        }
+
+        private void ButtonSaveAccount_Click(object sender, EventArgs e)
+        {
+            DiningManager.ID = this.textBoxId.Text;
+            DiningManager.PASSWORD = this.textBoxPassword.Text;
+            this.SaveAccount();
+        }
+
+        private void ButtonRefreshAccount_Click(object sender, EventArgs e)
+        {
+            this.RefreshAccount(DiningManager.STORE_PHONE, DiningManager.STORE_NO);
+        }
+
+        private void ButtonRegisterPassword_Click(object sender, EventArgs e)
+        {
+            this.RegisterPassword();
+        }
+
+        private void ButtonFindPassword_Click(object sender, EventArgs e)
+        {
+            this.FindPassword(DiningManager.mode);
         }
 
     }

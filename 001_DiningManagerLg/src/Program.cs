@@ -34,6 +34,8 @@ namespace DiningManagerLg
                 JObject o = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(userInfoPath));
                 DiningManager.STORE_PHONE = o.Value<string>("code");
                 DiningManager.STORE_NO = o.Value<string>("no");
+                DiningManager.ID = o.Value<string>("id");
+                DiningManager.PASSWORD = o.Value<string>("password");
             }
 
             if (args.Length != 0 && args[0] == "patchUpdater")

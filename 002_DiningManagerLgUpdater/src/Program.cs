@@ -73,7 +73,7 @@ namespace DiningManagerLgUpdater {
 								Environment.Exit( 0 );
 							}
 
-							Uri uri = new Uri( "http://" + host + "/dist/lgu" );
+							Uri uri = new Uri( "http://" + host + "/dist/lgu/" );
 							String patchDirName = Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData ) + Path.DirectorySeparatorChar + "DiningManagerLg\\patch";
 							String patchFileFullPath = patchDirName + Path.DirectorySeparatorChar + PATCH_FILE_NAME;
 
