@@ -17,7 +17,7 @@ namespace DiningManagerLg.Tests
         private readonly Server server;
         private readonly string app = Server.TempFolder();
         private readonly string home = Server.Home();
-        private readonly bool keyExisted;
+        private readonly string createdKey;
         private readonly object installed;
         private readonly object version;
 
@@ -28,9 +28,10 @@ namespace DiningManagerLg.Tests
             {
                 File.Copy(file, Path.Combine(this.app, Path.GetFileName(file)));
             }
+            using (RegistryKey parent = Registry.LocalMachine.OpenSubKey(@"Software\DiningManager"))
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(REG_KEY))
             {
-                this.keyExisted = key != null;
+                this.createdKey = parent == null ? @"Software\DiningManager" : key == null ? REG_KEY : null;
                 this.installed = key?.GetValue("Installed");
                 this.version = key?.GetValue("Version");
             }
@@ -43,15 +44,15 @@ namespace DiningManagerLg.Tests
 
         public void Dispose()
         {
-            // Mono names a program it runs mono-sgen, so the programs started here are ended by image
-            Process.Start(Path.Combine(Server.ROOT, "stubs", "taskkill"), "/F /IM DiningManagerLg.exe").WaitForExit();
+            // Mono names every program it runs mono-sgen, so the programs started from this folder are ended by their command line
+            Process.Start("pkill", "-9 -f " + this.app).WaitForExit();
             foreach (string file in Directory.GetFiles(this.server.Dist))
             {
                 File.Delete(file);
             }
-            if (!this.keyExisted)
+            if (this.createdKey != null)
             {
-                Registry.LocalMachine.DeleteSubKeyTree(REG_KEY);
+                Registry.LocalMachine.DeleteSubKeyTree(this.createdKey);
                 return;
             }
             SetRegistry("Installed", this.installed);
