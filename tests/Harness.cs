@@ -1,5 +1,5 @@
 // What the tests share: the built programs in bin/, the server stand-in on the port that the sample
-// config.xml names, a temporary home holding config.xml, and a started program's standard input.
+// config.xml names, a temporary home holding config.xml, and the programs started as the README does.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;

@@ -46,7 +46,7 @@ namespace DiningManagerLg
             this.textBoxId.Location = new System.Drawing.Point(12, 12);
             this.textBoxId.Name = "textBoxId";
             this.textBoxId.Size = new System.Drawing.Size(100, 21);
-            this.textBoxId.TabIndex = 8;
+            this.textBoxId.TabIndex = 2;
             // 
             // textBoxPassword
             // 
@@ -54,14 +54,14 @@ namespace DiningManagerLg
             this.textBoxPassword.Name = "textBoxPassword";
             this.textBoxPassword.PasswordChar = '*';
             this.textBoxPassword.Size = new System.Drawing.Size(100, 21);
-            this.textBoxPassword.TabIndex = 9;
+            this.textBoxPassword.TabIndex = 3;
             // 
             // buttonLogin
             // 
             this.buttonLogin.Location = new System.Drawing.Point(12, 41);
             this.buttonLogin.Name = "buttonLogin";
             this.buttonLogin.Size = new System.Drawing.Size(100, 23);
-            this.buttonLogin.TabIndex = 2;
+            this.buttonLogin.TabIndex = 4;
             this.buttonLogin.Text = "로그인";
             this.buttonLogin.Click += new System.EventHandler(this.ButtonLogin_Click);
             // 
@@ -70,7 +70,7 @@ namespace DiningManagerLg
             this.buttonLogout.Location = new System.Drawing.Point(118, 41);
             this.buttonLogout.Name = "buttonLogout";
             this.buttonLogout.Size = new System.Drawing.Size(100, 23);
-            this.buttonLogout.TabIndex = 3;
+            this.buttonLogout.TabIndex = 5;
             this.buttonLogout.Text = "로그아웃";
             this.buttonLogout.Click += new System.EventHandler(this.ButtonLogout_Click);
             // 
@@ -79,7 +79,7 @@ namespace DiningManagerLg
             this.buttonSaveAccount.Location = new System.Drawing.Point(12, 70);
             this.buttonSaveAccount.Name = "buttonSaveAccount";
             this.buttonSaveAccount.Size = new System.Drawing.Size(100, 23);
-            this.buttonSaveAccount.TabIndex = 4;
+            this.buttonSaveAccount.TabIndex = 6;
             this.buttonSaveAccount.Text = "계정 저장";
             this.buttonSaveAccount.Click += new System.EventHandler(this.ButtonSaveAccount_Click);
             // 
@@ -88,7 +88,7 @@ namespace DiningManagerLg
             this.buttonRefreshAccount.Location = new System.Drawing.Point(118, 70);
             this.buttonRefreshAccount.Name = "buttonRefreshAccount";
             this.buttonRefreshAccount.Size = new System.Drawing.Size(100, 23);
-            this.buttonRefreshAccount.TabIndex = 5;
+            this.buttonRefreshAccount.TabIndex = 7;
             this.buttonRefreshAccount.Text = "계정 새로고침";
             this.buttonRefreshAccount.Click += new System.EventHandler(this.ButtonRefreshAccount_Click);
             // 
@@ -97,7 +97,7 @@ namespace DiningManagerLg
             this.buttonRegisterPassword.Location = new System.Drawing.Point(12, 99);
             this.buttonRegisterPassword.Name = "buttonRegisterPassword";
             this.buttonRegisterPassword.Size = new System.Drawing.Size(100, 23);
-            this.buttonRegisterPassword.TabIndex = 6;
+            this.buttonRegisterPassword.TabIndex = 8;
             this.buttonRegisterPassword.Text = "비밀번호 등록";
             this.buttonRegisterPassword.Click += new System.EventHandler(this.ButtonRegisterPassword_Click);
             // 
@@ -106,7 +106,7 @@ namespace DiningManagerLg
             this.buttonFindPassword.Location = new System.Drawing.Point(118, 99);
             this.buttonFindPassword.Name = "buttonFindPassword";
             this.buttonFindPassword.Size = new System.Drawing.Size(100, 23);
-            this.buttonFindPassword.TabIndex = 7;
+            this.buttonFindPassword.TabIndex = 9;
             this.buttonFindPassword.Text = "비밀번호 찾기";
             this.buttonFindPassword.Click += new System.EventHandler(this.ButtonFindPassword_Click);
             // 
