@@ -37,7 +37,7 @@ namespace DiningManagerLg.Tests
         [Fact]
         public async Task RefreshingRewritesOnlyAStoreTheServerKnows()
         {
-            await this.client.SaveAccount("0222220000", "user2", "pw2");
+            await this.client.SaveAccount("0222220000", "user2", "p&w+2");
             string storeNo = JObject.Parse(File.ReadAllText(this.userFile)).Value<string>("no");
             File.WriteAllText(this.userFile, "kept");
 
@@ -48,6 +48,7 @@ namespace DiningManagerLg.Tests
             JObject user = JObject.Parse(File.ReadAllText(this.userFile));
             Assert.Equal(storeNo, user.Value<string>("no"));
             Assert.Equal("user2", user.Value<string>("id"));
+            Assert.Equal("p&w+2", user.Value<string>("password"));
         }
     }
 }

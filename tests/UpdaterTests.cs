@@ -112,12 +112,16 @@ namespace DiningManagerLg.Tests
         }
 
         [Fact]
-        public void UpdaterDownloadsNothingWhenTheVersionIsNotNewer()
+        public void UpdaterInstallsNothingWhenTheVersionIsNotNewerOrTheZipIsMissing()
         {
             File.WriteAllText(Dist("version.txt"), "1.0.0");
             Assert.Equal(0, RunUpdater(""));
             Assert.NotNull(this.server.Next("DIST /dist/lgu/version.txt"));
             Assert.Null(this.server.Next("DIST /dist/lgu/DiningManagerLg.zip", 1000));
+
+            File.WriteAllText(Dist("version.txt"), "1.0.1");
+            Assert.NotEqual(0, RunUpdater(""));
+            Assert.Equal("1.0.0", RegistryVersion());
         }
 
         [Fact]

@@ -84,7 +84,7 @@ namespace DiningManagerLg
             // call the /call/account api for taking user info (extension no)
             this.client.DefaultRequestHeaders.Clear();
             this.client.DefaultRequestHeaders.Add("client_version", "L." + UpdaterOfSelf.APP_VERSION);
-            System.Net.Http.HttpResponseMessage response = this.client.GetAsync(string.Format("/api/call/account?phone={0}&id={1}&pw={2}", phoneNo, id, password)).Result;
+            System.Net.Http.HttpResponseMessage response = this.client.GetAsync(string.Format("/api/call/account?phone={0}&id={1}&pw={2}", phoneNo, Uri.EscapeDataString(id), Uri.EscapeDataString(password))).Result;
             string message = await response.Content.ReadAsStringAsync();
             JObject json = JsonConvert.DeserializeObject<JObject>(message);
             json["password"] = password;

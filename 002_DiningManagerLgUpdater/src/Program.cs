@@ -106,7 +106,7 @@ namespace DiningManagerLgUpdater {
 
 							StartDiningManagerLg();
 							Environment.Exit( 0 );
-						} ) );
+						} ) ).Result.Wait();
 					}catch( Exception ex ){
 						log.Info("Error ocurred in installing");
 						log.Info(ex.StackTrace);
