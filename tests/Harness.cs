@@ -67,7 +67,7 @@ namespace DiningManagerLg.Tests
             string home = Server.TempFolder();
             string config = Path.Combine(home, ".config", "DiningManagerLg");
             Directory.CreateDirectory(config);
-            File.Copy(Path.Combine(ROOT, "001_DiningManagerLg", "config.xml"), Path.Combine(config, "config.xml"));
+            File.Copy(Path.Combine(ROOT, "DiningManagerLg", "config.xml"), Path.Combine(config, "config.xml"));
             if (user != null)
             {
                 File.WriteAllText(Path.Combine(config, "user"), user);
