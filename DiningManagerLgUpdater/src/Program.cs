@@ -55,16 +55,16 @@ namespace DiningManagerLgUpdater {
 
 					var distHttpClient = new HttpClient() { BaseAddress = new Uri("http://" + host + "/dist/lgu/") };
 
-					var firstMessage = new HttpRequestMessage( HttpMethod.Get, VERSION_FILE_NAME );
+					var versionRequest = new HttpRequestMessage( HttpMethod.Get, VERSION_FILE_NAME );
 					try {
-						distHttpClient.SendAsync( firstMessage ).ContinueWith(( async ( responseTask ) => {
-							var secondMessage = responseTask.Result;
-							if( secondMessage.StatusCode != HttpStatusCode.OK ) {
-								log.Info("http error : "+ secondMessage.StatusCode.ToString());
+						distHttpClient.SendAsync( versionRequest ).ContinueWith(( async ( responseTask ) => {
+							var versionResponse = responseTask.Result;
+							if( versionResponse.StatusCode != HttpStatusCode.OK ) {
+								log.Info("http error : "+ versionResponse.StatusCode.ToString());
 								Environment.Exit(-1);
 							}
 
-							distVersion = new Version( await secondMessage.Content.ReadAsStringAsync() );
+							distVersion = new Version( await versionResponse.Content.ReadAsStringAsync() );
 							Console.WriteLine( "version:{0}", distVersion );
 							installedVersion = new Version( registryVersion );
 
@@ -80,7 +80,7 @@ namespace DiningManagerLgUpdater {
 							if( !Directory.Exists( patchDirName ) ) {
 								Directory.CreateDirectory( patchDirName );
 							}
-							downloadClient.DownloadFile( new Uri( uri?.ToString() + PATCH_FILE_NAME ), patchFileFullPath ) ;
+							downloadClient.DownloadFile( new Uri( uri.ToString() + PATCH_FILE_NAME ), patchFileFullPath ) ;
 
 							KillDiningManagerLg();
 
@@ -141,9 +141,8 @@ namespace DiningManagerLgUpdater {
 			if( installedObj != null ) {
 				string installedExe = ((string) installedObj).Replace( "\"", "" );
 				Process myProcess = new Process();
-				string path = installedExe;
 
-				myProcess.StartInfo.FileName = path;
+				myProcess.StartInfo.FileName = installedExe;
 				myProcess.StartInfo.Arguments = "skipupdate";
 				myProcess.Start();
 			}
