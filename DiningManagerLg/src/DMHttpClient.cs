@@ -65,7 +65,6 @@ namespace DiningManagerLg
                     logClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                     logClient.DefaultRequestHeaders.Add("client_version", "L." + UpdaterOfSelf.APP_VERSION);
                     string api = $"/api/store/client/log.do?phone={DiningManager.STORE_PHONE}&no={DiningManager.STORE_NO}";
-                    System.Net.Http.StringContent content = new System.Net.Http.StringContent(message, System.Text.Encoding.UTF8, "application/json");
                     System.Net.Http.HttpResponseMessage response = logClient.PostAsync(api, 
                                                                      new System.Net.Http.StringContent(
                                                                    JsonConvert.SerializeObject(message), 

@@ -137,7 +137,6 @@ namespace DiningManagerLg
                 ringEvent.CALLERID = splitedArray[7].Split(':')[1];
                 ringEvent.UNIQUEID = splitedArray[8].Split(':')[1];
                 string ringKey = ringEvent.CHANNEL + ringEvent.RECHANNEL;
-                string uniqueId = splitedArray[8].Split(':')[1];
                 _dicCallKeys.Add(ringKey, ringEvent);
 
                 Call call = new Call
@@ -148,7 +147,7 @@ namespace DiningManagerLg
                     miSeq = "",
                     result = ""
                 };
-                System.Net.Http.HttpResponseMessage response = this.httpClient.MakeCallAsync(this.makeApi, call);
+                this.httpClient.MakeCallAsync(this.makeApi, call);
             } else
             {
                 DMHttpClient.Log("Unhandled SendRingEvent: " + e.bstrRingEvent);
@@ -214,7 +213,7 @@ namespace DiningManagerLg
                     call.result = "202";
                 }
                 DMHttpClient.Log($"SendChannelOutEvent: HangUpCallAsync with result code " + call.result);
-                System.Net.Http.HttpResponseMessage response = this.httpClient.HangUpCallAsync(this.hangupApi, call);
+                this.httpClient.HangUpCallAsync(this.hangupApi, call);
             }else {
                 DMHttpClient.Log("Unhandled SendChannelOutEvent: " + e.bstrChannelOut);
             }

@@ -172,8 +172,6 @@ namespace DiningManagerLg
             try
             {
                 DMHttpClient.Log("Checking for DiningManagerLg update");
-                string originalExePath = System.Reflection.Assembly.GetEntryAssembly().Location;
-                string workingDirectory = Directory.GetParent(originalExePath).FullName;
                 UpdaterOfSelf.UpdateUpdater();
                 UpdaterOfSelf.UpdateApp();
             }
